@@ -1,0 +1,3 @@
+namespace EstatePlanning.Services;
+
+public enum CrossFieldIssueSeverity { Blocking, Review }
