@@ -3,6 +3,15 @@ using System.ComponentModel;
 
 namespace EstatePlanning.Models;
 
+public sealed class ClientProfile
+{
+    public string DisplayName { get; set; } = "";
+    public string MatterNumber { get; set; } = "";
+    public string Attorney { get; set; } = "";
+    public string State { get; set; } = "";
+    public string County { get; set; } = "";
+}
+
 public sealed class Beneficiary
 {
     [DisplayName("Name")]

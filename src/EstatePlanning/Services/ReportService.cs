@@ -148,7 +148,7 @@ public static class ReportService
         }
         foreach (var issue in CrossFieldValidationService.Validate(c))
         {
-            var label = issue.Severity == CrossFieldSeverity.Conflict
+            var label = issue.Severity == CrossFieldIssueSeverity.Blocking
                 ? "Cross-field conflict"
                 : "Cross-field review";
             list.Add($"{label}: {issue.Message}");
