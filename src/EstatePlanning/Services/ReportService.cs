@@ -143,8 +143,8 @@ public static class ReportService
         var contingent = c.Beneficiaries.Where(x => x.Contingent).ToList();
         if (contingent.Count > 0)
         {
-            decimal cs = contingent.Sum(x => x.SharePercent);
-            if (Math.Abs(cs - 100m) > .01m) list.Add($"Contingent beneficiary shares total {cs:0.##}% rather than 100%.");
+            decimal contingentShares = contingent.Sum(x => x.SharePercent);
+            if (Math.Abs(contingentShares - 100m) > .01m) list.Add($"Contingent beneficiary shares total {contingentShares:0.##}% rather than 100%.");
         }
         foreach (var issue in CrossFieldValidationService.Validate(c))
         {
